@@ -11,7 +11,9 @@ using System.Net;
 using System.Reflection;
 using System.Threading;
 using JalviRel.DeviceInterface.Keyence;
+using JalviRel.DeviceInterface.Zenvira;
 using JalviRel.ScanDevices;
+using SCSERVEREXELib;
 
 namespace JalviRel.Example
 {
@@ -23,6 +25,14 @@ namespace JalviRel.Example
         /// The longest wait for a set point, in seconds.
         /// </summary>
         const int SET_POINT_TIMEOUT = 120;
+
+        /// <summary>
+        /// The identities the FlexDC controllers hold in PA element 99, and the Z controller's
+        /// input port with a Standard electrometer attached (detect bit 1).
+        /// </summary>
+        const int FLEXDC_ID_XY = 11111111;
+        const int FLEXDC_ID_Z = 22222222;
+        const int FLEXDC_Z_INPUTS_STANDARD = 0x0002;
 
         #endregion
 
@@ -45,8 +55,16 @@ namespace JalviRel.Example
                     ((LK5000Settings)laser.Settings).IPAddress = IPAddress.Parse("127.0.0.1");
                     m_Device = laser;
                     break;
+                case "flexdc":
+                    SimulatedController.Register(IPAddress.Parse("127.0.0.11"), FLEXDC_ID_XY, 0);
+                    SimulatedController.Register(IPAddress.Parse("127.0.0.12"), FLEXDC_ID_Z, FLEXDC_Z_INPUTS_STANDARD);
+                    FlexDC flexDC = new FlexDC();
+                    ((FlexDCSettings)flexDC.Settings).IPAddressXY = IPAddress.Parse("127.0.0.11");
+                    ((FlexDCSettings)flexDC.Settings).IPAddressZ = IPAddress.Parse("127.0.0.12");
+                    m_Device = flexDC;
+                    break;
                 default:
-                    Console.WriteLine("Usage: dotnet run --project example -- <lk5000>");
+                    Console.WriteLine("Usage: dotnet run --project example -- <lk5000|flexdc>");
                     return 1;
             }
 

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using JalviRel.DeviceInterface.Zenvira.Properties;
+using JalviRel.DeviceInterface.ZenviraXCD;
 using JalviRel.ScanDevices;
 using SCSERVEREXELib;
 
@@ -656,12 +657,12 @@ namespace JalviRel.DeviceInterface.Zenvira
         {
             int nDevFindID = -1;
             int nDevIDFound = -1;
-            m_SC.GetFirstConnectedDeviceId(ref nDevFindID, ref nDevIDFound);
+            m_SC.GetFirstConnectedDeviceId(ref nDevFindID, out nDevIDFound);
             // The ids found here are only logged and are not used to open devices.
             while (nDevFindID != -1)
             {
                 Console.WriteLine("Device ID: " + nDevIDFound);
-                m_SC.GetNextConnectedDeviceId(ref nDevFindID, ref nDevIDFound);
+                m_SC.GetNextConnectedDeviceId(ref nDevFindID, out nDevIDFound);
             }
         }
 

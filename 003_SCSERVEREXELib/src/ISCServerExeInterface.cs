@@ -24,6 +24,25 @@ namespace SCSERVEREXELib
 		void OpenDevice(short sDevID, short sControllerType, short sCOMMType, short sAddrRx, short sAddrTx, int lSerialBaud, short sSerialPort, short sDebugMode);
 
 		/// <summary>
+		/// The code of the last error the server raised.
+		/// </summary>
+		[DispId(1)]
+		int LastError
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1)]
+			get;
+		}
+
+		/// <summary>
+		/// The axis's actual position in counts.
+		/// </summary>
+		[SpecialName]
+		[DispId(4)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		int get_Position(short sDevID, short sAxis);
+
+		/// <summary>
 		/// A get_ and set_ marked SpecialName with the same DispId are the read and write halves of
 		/// one indexed COM property. The DispId is only consulted for late-bound IDispatch calls,
 		/// so a get and its set must keep equal IDs.

@@ -34,6 +34,29 @@ namespace SCSERVEREXELib
     /// event's arguments in that order. ComVisible(false) keeps the delegate out of anything
     /// exported to COM.
     /// </summary>
+    /// <summary>
+    /// The coclass interface: the server's default interface together with its events. Creating
+    /// it with new creates SCServerExeInterfaceClass.
+    /// </summary>
+    [ComImport]
+    [Guid("4E32303C-CACB-11D4-878E-0080AD7F1635")]
+    [CoClass(typeof(SCServerExeInterfaceClass))]
+    public interface SCServerExeInterface : ISCServerExeInterface, _ISCServerExeInterfaceEvents_Event
+    {
+    }
+
+    /// <summary>
+    /// The managed events of _ISCServerExeInterfaceEvents. The event provider advises a sink on
+    /// the server's connection point for each handler added.
+    /// </summary>
+    [ComEventInterface(typeof(_ISCServerExeInterfaceEvents), typeof(_ISCServerExeInterfaceEvents_EventProvider))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
+    [ComVisible(false)]
+    public interface _ISCServerExeInterfaceEvents_Event
+    {
+        event _ISCServerExeInterfaceEvents_CANRxEventEventHandler CANRxEvent;
+    }
+
     [ComVisible(false)]
     public delegate void _ISCServerExeInterfaceEvents_CANRxEventEventHandler(
         int iDevID,

@@ -24,6 +24,20 @@ namespace SCSERVEREXELib {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(3)]
         public virtual extern void OpenDevice(short sDevID, short sControllerType, short sCOMMType, short sAddrRx, short sAddrTx, int lSerialBaud, short sSerialPort, short sDebugMode);
+        [DispId(1)]
+        public virtual extern int LastError
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(1)]
+            get;
+        }
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [DispId(4)]
+        public virtual extern int get_Position(short sDevID, short sAxis);
+        /// <summary>
+        /// Raised by the server through its connection point, like the members above.
+        /// </summary>
+        public virtual extern event _ISCServerExeInterfaceEvents_CANRxEventEventHandler CANRxEvent;
         /// <summary>
         /// A get_/set_ pair sharing one DispId is one COM property that takes arguments. C# cannot
         /// declare a named property with parameters, so it appears as two accessor methods. The

@@ -84,5 +84,32 @@ namespace SCSERVEREXELib {
             this.Finalize();
             System.GC.SuppressFinalize(this);
         }
+
+        event _ISCServerExeInterfaceEvents_CANRxEventEventHandler _ISCServerExeInterfaceEvents_Event.CANRxEvent {
+            add { this.add_CANRxEvent(value); }
+            remove { this.remove_CANRxEvent(value); }
+        }
+
+        /// <summary>
+        /// Unadvises every sink still listed and releases the connection point.
+        /// </summary>
+        public void Finalize() {
+            System.Threading.Monitor.Enter(this);
+            try {
+                if ((this.m_ConnectionPoint != null)) {
+                    int cnt = this.m_aEventSinkHelpers.Count;
+                    for (int index = 0; (index < cnt); index = (index + 1)) {
+                        _ISCServerExeInterfaceEvents_SinkHelper esh = ((_ISCServerExeInterfaceEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
+                        this.m_ConnectionPoint.Unadvise(esh.m_dwCookie);
+                    }
+                    Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                    this.m_ConnectionPoint = null;
+                    this.m_aEventSinkHelpers = null;
+                }
+            }
+            finally {
+                System.Threading.Monitor.Exit(this);
+            }
+        }
     }
 }
