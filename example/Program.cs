@@ -11,7 +11,9 @@ using System.Net;
 using System.Reflection;
 using System.Threading;
 using JalviRel.DeviceInterface.Keyence;
+using JalviRel.CommsLibrary;
 using JalviRel.DeviceInterface.Zenvira;
+using JalviRel.DeviceInterface.ZenviraXCD;
 using JalviRel.ScanDevices;
 using SCSERVEREXELib;
 
@@ -34,12 +36,18 @@ namespace JalviRel.Example
         const int FLEXDC_ID_Z = 22222222;
         const int FLEXDC_Z_INPUTS_STANDARD = 0x0002;
 
+        /// <summary>
+        /// The XCD's electrometer detect lines with a HighSpeed electrometer attached (the X line).
+        /// </summary>
+        const int XCD_DETECT_HIGH_SPEED = 0x01;
+
         #endregion
 
         #region Fields
 
         static IDeviceController m_Device;
         static AutoResetEvent m_SetPointReached = new AutoResetEvent(false);
+        static XcdController m_XcdController;
 
         #endregion
 
@@ -63,8 +71,15 @@ namespace JalviRel.Example
                     ((FlexDCSettings)flexDC.Settings).IPAddressZ = IPAddress.Parse("127.0.0.12");
                     m_Device = flexDC;
                     break;
+                case "xcd":
+                    m_XcdController = new XcdController(XCD_DETECT_HIGH_SPEED);
+                    CommsEthernet.SearchAddress = IPAddress.Loopback.ToString();
+                    XCD xcd = new XCD();
+                    ((XcdSettings)xcd.Settings).IPAddress = IPAddress.Loopback;
+                    m_Device = xcd;
+                    break;
                 default:
-                    Console.WriteLine("Usage: dotnet run --project example -- <lk5000|flexdc>");
+                    Console.WriteLine("Usage: dotnet run --project example -- <lk5000|flexdc|xcd>");
                     return 1;
             }
 
@@ -105,6 +120,10 @@ namespace JalviRel.Example
                 }
             }
             m_Device.Disconnect();
+            if (m_XcdController != null)
+            {
+                m_XcdController.Dispose();
+            }
             return 0;
         }
 
@@ -177,6 +196,12 @@ namespace JalviRel.Example
                 case "address":
                     Offered<IDeviceSearch>(asWords[0]).SetAddress(asWords[1]);
                     Console.WriteLine("Address set.");
+                    break;
+                case "tune":
+                    XCD.EParamAxis eAxis = (XCD.EParamAxis)Enum.Parse(typeof(XCD.EParamAxis), asWords[1]);
+                    double[] tuning = Offered<XCD>(asWords[0]).RunTuningTest(eAxis, ToDouble(asWords[2]), ToDouble(asWords[3]),
+                        ToDouble(asWords[4]), int.Parse(asWords[5]), int.Parse(asWords[6]));
+                    Console.WriteLine("Tuning: {0}", string.Join(" ", tuning));
                     break;
                 case "storage":
                     RunStorageCommand(Offered<IDataStorage>(asWords[0]), asWords);
