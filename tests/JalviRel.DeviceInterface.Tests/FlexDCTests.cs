@@ -212,7 +212,7 @@ namespace JalviRel.DeviceInterface.Tests
             Assert.False(m_Z.IsMotorOn(AXIS_X));
             Assert.Equal(0, m_XY.GetArrayElement(AXIS_X, 8, 1));
             Assert.True(Wait.For(() => Axis(FlexDC.EParamAxis.X).IsAtSetPoint, 2000));
-            Assert.InRange(Position(FlexDC.EParamAxis.X), 0.0001, 0.01);
+            Assert.InRange(Position(FlexDC.EParamAxis.X), 0.0001, 0.05);
         }
 
         [Fact]

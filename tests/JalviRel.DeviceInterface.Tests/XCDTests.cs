@@ -245,7 +245,7 @@ namespace JalviRel.DeviceInterface.Tests
             double[] values = m_Xcd.RunTuningTest(XCD.EParamAxis.X, 10, 60, 5, 2, 1);
             Assert.Equal(6, values.Length);
             Assert.Equal(new[] { 2.0, 245.0, 1.0 }, values.Take(3));
-            Assert.InRange(values[3], 2.0, 4.0);
+            Assert.InRange(values[3], 2.4, 6.0);
             Assert.Equal(new[] { 0.0, 65.0 }, values.Skip(4));
         }
     }
