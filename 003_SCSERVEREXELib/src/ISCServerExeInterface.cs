@@ -15,15 +15,6 @@ namespace SCSERVEREXELib
 	public interface ISCServerExeInterface
 	{
 		/// <summary>
-		/// No method has a body: InternalCall on a ComImport interface lets the runtime route each
-		/// call to the COM object. No method uses PreserveSig, so a failing HRESULT from the server
-		/// surfaces as a COMException.
-		/// </summary>
-		[DispId(3)]
-		[MethodImpl(MethodImplOptions.InternalCall)]
-		void OpenDevice(short sDevID, short sControllerType, short sCOMMType, short sAddrRx, short sAddrTx, int lSerialBaud, short sSerialPort, short sDebugMode);
-
-		/// <summary>
 		/// The code of the last error the server raised.
 		/// </summary>
 		[DispId(1)]
@@ -33,6 +24,15 @@ namespace SCSERVEREXELib
 			[DispId(1)]
 			get;
 		}
+
+		/// <summary>
+		/// No method has a body: InternalCall on a ComImport interface lets the runtime route each
+		/// call to the COM object. No method uses PreserveSig, so a failing HRESULT from the server
+		/// surfaces as a COMException.
+		/// </summary>
+		[DispId(3)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void OpenDevice(short sDevID, short sControllerType, short sCOMMType, short sAddrRx, short sAddrTx, int lSerialBaud, short sSerialPort, short sDebugMode);
 
 		/// <summary>
 		/// The axis's actual position in counts.

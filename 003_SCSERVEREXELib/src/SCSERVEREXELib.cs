@@ -30,11 +30,6 @@ namespace SCSERVEREXELib
     }
 
     /// <summary>
-    /// The parameter list mirrors CANRxEvent exactly, because handlers of this type receive that
-    /// event's arguments in that order. ComVisible(false) keeps the delegate out of anything
-    /// exported to COM.
-    /// </summary>
-    /// <summary>
     /// The coclass interface: the server's default interface together with its events. Creating
     /// it with new creates SCServerExeInterfaceClass.
     /// </summary>
@@ -57,6 +52,11 @@ namespace SCSERVEREXELib
         event _ISCServerExeInterfaceEvents_CANRxEventEventHandler CANRxEvent;
     }
 
+    /// <summary>
+    /// The parameter list mirrors CANRxEvent exactly, because handlers of this type receive that
+    /// event's arguments in that order. ComVisible(false) keeps the delegate out of anything
+    /// exported to COM.
+    /// </summary>
     [ComVisible(false)]
     public delegate void _ISCServerExeInterfaceEvents_CANRxEventEventHandler(
         int iDevID,

@@ -16,6 +16,13 @@ namespace SCSERVEREXELib {
     [Guid("4E32303D-CACB-11D4-878E-0080AD7F1635")]
     [ComSourceInterfaces("SCSERVEREXELib._ISCServerExeInterfaceEvents\0\0")]
     public class SCServerExeInterfaceClass : ISCServerExeInterface, SCServerExeInterface, _ISCServerExeInterfaceEvents_Event {
+        [DispId(1)]
+        public virtual extern int LastError
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(1)]
+            get;
+        }
         /// <summary>
         /// Opens a link under a device id the caller picks. Later calls reach that link by passing
         /// the same id, and CloseDevice releases it. All arguments are by value and nothing comes
@@ -24,13 +31,6 @@ namespace SCSERVEREXELib {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(3)]
         public virtual extern void OpenDevice(short sDevID, short sControllerType, short sCOMMType, short sAddrRx, short sAddrTx, int lSerialBaud, short sSerialPort, short sDebugMode);
-        [DispId(1)]
-        public virtual extern int LastError
-        {
-            [MethodImpl(MethodImplOptions.InternalCall)]
-            [DispId(1)]
-            get;
-        }
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(4)]
         public virtual extern int get_Position(short sDevID, short sAxis);
