@@ -458,6 +458,10 @@ namespace JalviRel.DeviceInterface.Keyence
                 lock (m_CommsLock)
                 {
                     rc = LKIF2.DataStorageInit();
+                    if (rc == LKIF2.RC.OK)
+                    {
+                        m_nDataStorageCount = 0;
+                    }
                 }
             } while (rc == LKIF2.RC.NAK_INVALID_STATE && nRetry < 3);
 

@@ -76,7 +76,7 @@ namespace JalviRel.DeviceInterface.ZenviraXCD
 
         [Browsable(false)]
         [Description("The maximum speed in m/s")]
-        [DefaultValue(0.010)]
+        [DefaultValue(5.0)]
         [Category("Movement")]
         [DisplayName("2. Movement speed")]
         public double Speed

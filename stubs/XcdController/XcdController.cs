@@ -390,7 +390,8 @@ public class XcdController : IDisposable
     #region Script
 
     /// <summary>
-    /// A routine number written to UserVariable19 runs that routine while the script runs.
+    /// A routine number written to UserVariable19 runs that routine while the script runs. Home,
+    /// Move and Tuning turn the servo on; Halt stops the axis and turns it off.
     /// </summary>
     private void Assign(Axis axis, int nParameter, float fValue)
     {
@@ -423,6 +424,9 @@ public class XcdController : IDisposable
                     axis.Legs.Enqueue(args[4] >= 0 ? dHigh : dLow);
                     axis.Legs.Enqueue(args[4] >= 0 ? dLow : dHigh);
                 }
+                break;
+            case HALT:
+                axis.ServoActive = false;
                 break;
         }
         axis.ServoActive |= axis.Legs.Count > 0;

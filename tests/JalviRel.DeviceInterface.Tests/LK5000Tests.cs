@@ -124,6 +124,7 @@ namespace JalviRel.DeviceInterface.Tests
             Assert.All(data, value => Assert.Equal(0.00025, value, 6));
 
             m_Laser.DataStorageClear();
+            Assert.Empty(m_Laser.DataStorageGetData());
             m_Laser.DataStorageStart(ETriggerMode.External, 0, 10);
             System.Threading.Thread.Sleep(300);
             Assert.False(m_Laser.DataStorageStopped);

@@ -79,13 +79,13 @@ namespace JalviRel.DeviceInterface.Tests
 
             PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(Settings);
             properties["IPAddress"].SetValue(Settings, properties["IPAddress"].Converter.ConvertFromInvariantString("127.0.0.7"));
-            properties["Speed"].SetValue(Settings, properties["Speed"].Converter.ConvertFromInvariantString("0.02"));
+            properties["Speed"].SetValue(Settings, properties["Speed"].Converter.ConvertFromInvariantString("0.01"));
             Assert.Throws<FormatException>(() => properties["IPAddress"].Converter.ConvertFromInvariantString("127.0.x.7"));
 
             XCD copy = new XCD();
             copy.SerialisedSettings = m_Xcd.SerialisedSettings;
             Assert.Equal(IPAddress.Parse("127.0.0.7"), ((XcdSettings)copy.Settings).IPAddress);
-            Assert.Equal(0.02, ((XcdSettings)copy.Settings).Speed);
+            Assert.Equal(0.01, ((XcdSettings)copy.Settings).Speed);
         }
 
         [Fact]
@@ -181,6 +181,8 @@ namespace JalviRel.DeviceInterface.Tests
         [Fact]
         public void HaltStopsAllAxes()
         {
+            int nErrors = 0;
+            m_Xcd.Parameters.OfType<IDeviceError>().ToList().ForEach(axis => axis.DeviceErrorOccurred += (sender, e) => nErrors++);
             Settings.Speed = 0.01;
             Connect();
             Axis(XCD.EParamAxis.X).SetPoint = 0.1;
@@ -191,6 +193,10 @@ namespace JalviRel.DeviceInterface.Tests
             System.Threading.Thread.Sleep(300);
             Assert.InRange(Position(XCD.EParamAxis.X), dX - 1e-6, dX + 1e-6);
             Assert.InRange(Position(XCD.EParamAxis.Y), 0.0001, 0.05);
+            Assert.Equal(0, nErrors);
+
+            Move(XCD.EParamAxis.X, 0.03);
+            Assert.Equal(0.03, Position(XCD.EParamAxis.X), 4);
         }
 
         [Fact]
