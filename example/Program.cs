@@ -4,8 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -24,9 +24,9 @@ namespace JalviRel.Example
         #region Constants
 
         /// <summary>
-        /// The longest wait for a set point, in seconds.
+        /// The longest wait for the first NewValues after Connect, in milliseconds.
         /// </summary>
-        const int SET_POINT_TIMEOUT = 120;
+        const int NEW_VALUES_TIMEOUT = 5000;
 
         /// <summary>
         /// The identities the FlexDC controllers hold in PA element 99, and the Z controller's
@@ -46,7 +46,7 @@ namespace JalviRel.Example
         #region Fields
 
         static IDeviceController m_Device;
-        static AutoResetEvent m_SetPointReached = new AutoResetEvent(false);
+        static ManualResetEvent m_NewValues = new ManualResetEvent(false);
         static XcdController m_XcdController;
 
         #endregion
@@ -83,7 +83,8 @@ namespace JalviRel.Example
                     return 1;
             }
 
-            m_Device.SetPointReached += (sender, e) => m_SetPointReached.Set();
+            m_Device.NewValues += (sender, e) => m_NewValues.Set();
+            m_Device.SetPointReached += Device_SetPointReached;
             if (m_Device is IDeviceError)
             {
                 ((IDeviceError)m_Device).DeviceErrorOccurred += Device_DeviceErrorOccurred;
@@ -119,7 +120,10 @@ namespace JalviRel.Example
                     Console.WriteLine(GetMessage(ex));
                 }
             }
-            m_Device.Disconnect();
+            if (m_Device.IsConnected)
+            {
+                m_Device.Disconnect();
+            }
             if (m_XcdController != null)
             {
                 m_XcdController.Dispose();
@@ -134,7 +138,9 @@ namespace JalviRel.Example
             switch (asWords[0])
             {
                 case "connect":
+                    m_NewValues.Reset();
                     m_Device.Connect();
+                    m_NewValues.WaitOne(NEW_VALUES_TIMEOUT);
                     Console.WriteLine("Connected: {0}", m_Device.IsConnected);
                     break;
                 case "disconnect":
@@ -145,7 +151,19 @@ namespace JalviRel.Example
                     SetSetting(asWords[1], asWords[2]);
                     break;
                 case "settings":
+                    foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(m_Device.Settings))
+                    {
+                        Console.WriteLine("{0} = {1}", property.Name, property.GetValue(m_Device.Settings));
+                    }
                     Console.WriteLine(m_Device.SerialisedSettings);
+                    break;
+                case "save":
+                    File.WriteAllText(asWords[1], m_Device.SerialisedSettings);
+                    Console.WriteLine("Settings saved.");
+                    break;
+                case "load":
+                    m_Device.SerialisedSettings = File.ReadAllText(asWords[1]);
+                    Console.WriteLine("Settings loaded.");
                     break;
                 case "move":
                     Move(asWords[1], ToDouble(asWords[2]));
@@ -202,6 +220,10 @@ namespace JalviRel.Example
                     double[] tuning = Offered<XCD>(asWords[0]).RunTuningTest(eAxis, ToDouble(asWords[2]), ToDouble(asWords[3]),
                         ToDouble(asWords[4]), int.Parse(asWords[5]), int.Parse(asWords[6]));
                     Console.WriteLine("Tuning: {0}", string.Join(" ", tuning));
+                    break;
+                case "tuningmode":
+                    Offered<XCD>(asWords[0]).TuningMode = bool.Parse(asWords[1]);
+                    Console.WriteLine("Tuning mode: {0}", ((XCD)m_Device).TuningMode);
                     break;
                 case "storage":
                     RunStorageCommand(Offered<IDataStorage>(asWords[0]), asWords);
@@ -267,7 +289,7 @@ namespace JalviRel.Example
         }
 
         /// <summary>
-        /// Sets the set point and waits, bounded, for SetPointReached.
+        /// Sets the set point and returns; SetPointReached prints when it is raised.
         /// </summary>
         static void Move(string sName, double dSetPoint)
         {
@@ -277,15 +299,8 @@ namespace JalviRel.Example
                 Console.WriteLine("No parameter '{0}'.", sName);
                 return;
             }
-            m_SetPointReached.Reset();
             parameter.SetPoint = dSetPoint;
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!parameter.IsAtSetPoint && sw.Elapsed.TotalSeconds < SET_POINT_TIMEOUT)
-            {
-                m_SetPointReached.WaitOne(100);
-            }
-            Console.WriteLine(parameter.IsAtSetPoint ? "Set point reached." : "Set point not reached.");
-            PrintValues(parameter);
+            Console.WriteLine("Set point {0} = {1}", parameter.Quantity, parameter.SetPoint);
         }
 
         #endregion
@@ -308,6 +323,15 @@ namespace JalviRel.Example
             {
                 Console.WriteLine("{0} ({1}): set point {2}, {3}", parameter.Quantity, parameter.Units, parameter.SetPoint,
                     string.Join(", ", parameter.Values.Select(v => v.Key + " " + v.Value)));
+            }
+        }
+
+        static void Device_SetPointReached(object sender, EventArgs e)
+        {
+            Console.WriteLine("Set point reached.");
+            foreach (Parameter parameter in m_Device.Parameters)
+            {
+                PrintValues(parameter);
             }
         }
 
