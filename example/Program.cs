@@ -222,8 +222,9 @@ namespace JalviRel.Example
                     Console.WriteLine("Tuning: {0}", string.Join(" ", tuning));
                     break;
                 case "tuningmode":
-                    Offered<XCD>(asWords[0]).TuningMode = bool.Parse(asWords[1]);
-                    Console.WriteLine("Tuning mode: {0}", ((XCD)m_Device).TuningMode);
+                    XCD xcd = Offered<XCD>(asWords[0]);
+                    xcd.TuningMode = bool.Parse(asWords[1]);
+                    Console.WriteLine("Tuning mode: {0}", xcd.TuningMode);
                     break;
                 case "storage":
                     RunStorageCommand(Offered<IDataStorage>(asWords[0]), asWords);
