@@ -25,9 +25,9 @@ namespace SCSERVEREXELib
         private const short PA_HOME_DONE_X = 90;
 
         /// <summary>
-        /// Travel is ±0.1 m at 20,000,000 counts per metre.
+        /// Travel is ±0.05 m at 20,000,000 counts per metre.
         /// </summary>
-        public const int TRAVEL = 2000000;
+        public const int TRAVEL = 1000000;
 
         private const int NO_VALID_MACRO = 25;
         private const int CAN_NOT_FIND_LABEL = 26;

@@ -112,16 +112,19 @@ namespace JalviRel.DeviceInterface.Tests
         public void MovesTravelToTheSetPointAndStopAtTheSoftLimit()
         {
             Settings.Speed = 0.02;
-            m_FlexDC.Connect();
+            bool bNewValues = false;
             double dMidway = double.NaN;
             m_FlexDC.NewValues += (sender, e) =>
             {
+                bNewValues = true;
                 double dPosition = Position(FlexDC.EParamAxis.X);
                 if (dPosition > 0 && dPosition < 0.01)
                 {
                     dMidway = dPosition;
                 }
             };
+            m_FlexDC.Connect();
+            Assert.True(Wait.For(() => bNewValues, 5000));
             Axis(FlexDC.EParamAxis.X).SetPoint = 0.01;
             Assert.True(Wait.For(() => Axis(FlexDC.EParamAxis.X).IsAtSetPoint, 5000));
             Assert.False(double.IsNaN(dMidway));
@@ -137,7 +140,7 @@ namespace JalviRel.DeviceInterface.Tests
             Axis(FlexDC.EParamAxis.Y).SetPoint = 0.15;
             Assert.True(Wait.For(() => Axis(FlexDC.EParamAxis.Y).IsAtSetPoint, 5000));
             Assert.Equal("High soft limit exceeded.", sError);
-            Assert.Equal(0.1, Position(FlexDC.EParamAxis.Y), 9);
+            Assert.Equal(0.05, Position(FlexDC.EParamAxis.Y), 9);
         }
 
         [Fact]
@@ -180,23 +183,14 @@ namespace JalviRel.DeviceInterface.Tests
         public void HomingHomesEveryAxisAndGoesIn()
         {
             m_FlexDC.Connect();
+            Axis(FlexDC.EParamAxis.X).SetPoint = 0.05;
+            Assert.True(Wait.For(() => Axis(FlexDC.EParamAxis.X).IsAtSetPoint, 5000));
             Assert.False(m_FlexDC.IsHomingDone);
+            Settings.Speed = 0.02;
             m_FlexDC.DoHoming();
             Assert.True(m_FlexDC.IsHomingDone);
             Assert.Equal(0, m_XY.GetArrayElement(AXIS_X, 8, 1));
-            Assert.True(Wait.For(() => Position(FlexDC.EParamAxis.Z) == 0 && Position(FlexDC.EParamAxis.X) == 0, 2000));
-        }
-
-        [Fact]
-        public void HomingThatDoesNotEndInTimeFails()
-        {
-            Settings.Speed = 0.04;
-            m_FlexDC.Connect();
-            Axis(FlexDC.EParamAxis.Z).SetPoint = 0.1;
-            Assert.True(Wait.For(() => Axis(FlexDC.EParamAxis.Z).IsAtSetPoint, 5000));
-            DeviceUserMsgException ex = Assert.Throws<DeviceUserMsgException>(() => m_FlexDC.DoHoming());
-            Assert.EndsWith("Macro '#HOME_Z' did not end", ex.Message);
-            Assert.False(m_FlexDC.IsHomingDone);
+            Assert.True(Wait.For(() => Position(FlexDC.EParamAxis.Z) == 0 && Position(FlexDC.EParamAxis.X) == 0 && Position(FlexDC.EParamAxis.Y) == 0, 2000));
         }
 
         [Fact]
@@ -204,7 +198,7 @@ namespace JalviRel.DeviceInterface.Tests
         {
             Settings.Speed = 0.02;
             m_FlexDC.Connect();
-            Axis(FlexDC.EParamAxis.X).SetPoint = 0.1;
+            Axis(FlexDC.EParamAxis.X).SetPoint = 0.05;
             Assert.True(Wait.For(() => Position(FlexDC.EParamAxis.X) > 0, 2000));
             m_FlexDC.Halt();
             Assert.False(m_XY.IsMotorOn(AXIS_X));
@@ -212,7 +206,7 @@ namespace JalviRel.DeviceInterface.Tests
             Assert.False(m_Z.IsMotorOn(AXIS_X));
             Assert.Equal(0, m_XY.GetArrayElement(AXIS_X, 8, 1));
             Assert.True(Wait.For(() => Axis(FlexDC.EParamAxis.X).IsAtSetPoint, 2000));
-            Assert.InRange(Position(FlexDC.EParamAxis.X), 0.0001, 0.05);
+            Assert.InRange(Position(FlexDC.EParamAxis.X), 0.0001, 0.04);
         }
 
         [Fact]

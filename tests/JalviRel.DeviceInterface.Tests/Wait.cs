@@ -1,6 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using Xunit;
+
+// The drivers' timers and status handlers run on pool threads and wait on their device locks, so
+// devices tested side by side on a small machine can hold back each other's status for a second.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace JalviRel.DeviceInterface.Tests
 {
