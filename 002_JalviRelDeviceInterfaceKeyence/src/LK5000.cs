@@ -48,6 +48,11 @@ namespace JalviRel.DeviceInterface.Keyence
 
         private bool m_bDataStorageStopped = true;
         /// <summary>
+        /// Counts the starts and clears of data storage, so TimerTick drops a storage status read
+        /// before one of them.
+        /// </summary>
+        private int m_nDataStorageResets = 0;
+        /// <summary>
         /// CalcStorageCycle reads this in DataStorageStart, so it must match the cycle sent to the
         /// device in Initialise.
         /// </summary>
@@ -211,8 +216,8 @@ namespace JalviRel.DeviceInterface.Keyence
         /// <summary>
         /// Measurement is stopped while the configuration is sent and restarted at the end, all
         /// under m_CommsLock so a timer tick cannot read a half-configured device. The filters are
-        /// sent at the settings' default lengths. Later edits to FilterLengthStep and
-        /// FilterLengthSweep reach the device through Settings_SettingChanged.
+        /// sent at the settings' lengths. Later edits to FilterLengthStep and FilterLengthSweep
+        /// reach the device through Settings_SettingChanged.
         /// </summary>
         private void Initialise()
         {
@@ -225,8 +230,8 @@ namespace JalviRel.DeviceInterface.Keyence
                 m_samplingCycle = LKIF2.SAMPLINGCYCLE._200USEC;
                 LKIF2.SetSamplingCycle(m_samplingCycle);
                 LKIF2.SetMedian(OUT_1, LKIF2.MEDIAN._31);
-                LKIF2.SetFilter(OUT_1, LKIF2.FILTERMODE.MOVING_AVERAGE, LKIF2.FILTERPARA.AVE_256);
-                LKIF2.SetFilter(OUT_2, LKIF2.FILTERMODE.MOVING_AVERAGE, LKIF2.FILTERPARA.AVE_4);// Sweep mode
+                LKIF2.SetFilter(OUT_1, LKIF2.FILTERMODE.MOVING_AVERAGE, ConvertFilterLength(m_Settings.FilterLengthStep));
+                LKIF2.SetFilter(OUT_2, LKIF2.FILTERMODE.MOVING_AVERAGE, ConvertFilterLength(m_Settings.FilterLengthSweep));// Sweep mode
                 LKIF2.SetDisplayUnit(OUT_1, LKIF2.DISPLAYUNIT._0000_01UM);
                 LKIF2.SetDisplayUnit(OUT_2, LKIF2.DISPLAYUNIT._0000_01UM);
                 LKIF2.SetTolerance(OUT_1, 5000, -5000, 0);
@@ -405,6 +410,7 @@ namespace JalviRel.DeviceInterface.Keyence
                 rc = LKIF2.StartMeasure();
                 System.Threading.Thread.Sleep(10);
                 rc = LKIF2.DataStorageStart();
+                m_nDataStorageResets++;
                 if (rc == LKIF2.RC.OK)
                 {
                     // Clearing the flag makes TimerTick poll the storage status. The tick sets the
@@ -461,6 +467,7 @@ namespace JalviRel.DeviceInterface.Keyence
                     if (rc == LKIF2.RC.OK)
                     {
                         m_nDataStorageCount = 0;
+                        m_nDataStorageResets++;
                     }
                 }
             } while (rc == LKIF2.RC.NAK_INVALID_STATE && nRetry < 3);
@@ -474,7 +481,7 @@ namespace JalviRel.DeviceInterface.Keyence
         public float[] DataStorageGetData()
         {
             // Uses the count from the last timer tick, so results stored since then are not read.
-            // A count of zero gives an empty array.
+            // A count of zero, or a failed read, gives an empty array.
             int nCount = DataStorageCount;
             LKIF2.FLOATVALUE[] data = new LKIF2.FLOATVALUE[nCount];
             int storageStatus = 0;
@@ -487,6 +494,7 @@ namespace JalviRel.DeviceInterface.Keyence
             if (rc != LKIF2.RC.OK )
             {
                 Console.WriteLine("LK5000: Failed to get stored data");
+                return new float[0];
             }
 
             float[] values = new float[nCount];
@@ -561,6 +569,7 @@ namespace JalviRel.DeviceInterface.Keyence
                 {
                     bool bSetPointReached = false;
                     bool bFinishedScan = false;
+                    int nDataStorageResets = m_nDataStorageResets;
                     MeasurementStatus status = GetStatus();
 
                     Parameter p;
@@ -579,13 +588,17 @@ namespace JalviRel.DeviceInterface.Keyence
 
                     lock (m_CommsLock)
                     {
-                        m_nDataStorageCount = status.StoredResults;
-                        // Detects the change from storing to not storing. Setting the flag makes
-                        // DataStorageFinished fire only once per storage run.
-                        if (!m_bDataStorageStopped && !status.StoringData)
+                        // A status read before a start or clear on another thread is dropped.
+                        if (nDataStorageResets == m_nDataStorageResets)
                         {
-                            m_bDataStorageStopped = true;
-                            bFinishedScan = true;
+                            m_nDataStorageCount = status.StoredResults;
+                            // Detects the change from storing to not storing. Setting the flag makes
+                            // DataStorageFinished fire only once per storage run.
+                            if (!m_bDataStorageStopped && !status.StoringData)
+                            {
+                                m_bDataStorageStopped = true;
+                                bFinishedScan = true;
+                            }
                         }
                     }
 
@@ -669,9 +682,11 @@ namespace JalviRel.DeviceInterface.Keyence
                     }
                     else
                     {
-                        // On a failed status read the Empty values remain: a count of 0 and not
-                        // storing. TimerTick treats that as storage finished.
+                        // On a failed status read the last count is kept and storage counts as
+                        // still running, so the next tick reads the status again.
                         Console.WriteLine("LK5000: Failed to read Storage status");
+                        status.StoredResults = m_nDataStorageCount;
+                        status.StoringData = true;
                     }
                 }
                 else
@@ -697,8 +712,8 @@ namespace JalviRel.DeviceInterface.Keyence
 
         private void Settings_SettingChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Changes made while disconnected are not sent; Initialise applies the mode settings
-            // at the next Connect.
+            // Changes made while disconnected are not sent; Initialise applies them at the next
+            // Connect.
             if (!m_bIsConnected)
             {
                 return;

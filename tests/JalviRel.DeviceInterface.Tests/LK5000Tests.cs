@@ -175,6 +175,11 @@ namespace JalviRel.DeviceInterface.Tests
 
             Settings.MeasurementMode = ELaserMeasureMode.Thickness;
             Assert.Equal(LKIF2.MEASUREMODE.MRS, LKIF2.GetHeldSetting("MeasureMode", 0));
+
+            m_Laser.Disconnect();
+            m_Laser.Connect();
+            Assert.Equal(LKIF2.FILTERPARA.AVE_1024, LKIF2.GetHeldSetting("Filter", 0));
+            Assert.Equal(LKIF2.FILTERPARA.AVE_16, LKIF2.GetHeldSetting("Filter", 1));
         }
 
         [Fact]
