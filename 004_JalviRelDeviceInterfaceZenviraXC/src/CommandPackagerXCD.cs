@@ -134,10 +134,12 @@ namespace JalviRel.DeviceInterface.ZenviraXCD
                 nOffset += 2;
 
                 UInt16 nErrorCode = BitConverter.ToUInt16( Buffer, nOffset );
-                // A non-zero code is only logged, and the data is still returned.
+                // A non-zero code throws, so the caller sees the device's failure. It is not an
+                // ArgumentException, which readers take for a frame to skip.
                 if( nErrorCode != 0x0000 )
                 {
                     Console.WriteLine("Message response error reported");
+                    throw new InstrumentException( String.Format( "Message response error reported: {0}", nErrorCode ), null );
                 }
                 nOffset += 2;
 

@@ -457,8 +457,8 @@ namespace JalviRel.DeviceInterface.ZenviraXCD
                 Console.WriteLine("UpdateMacro: Program Download chunk {0}", chunkNumber);
 
                 response = m_Xcd.SendCommand( new WriteFlash( axis, chunkNumber, macroData, offset, remainingBytes ));
-                // A rejected chunk is only logged, and the download carries on with the next
-                // chunk.
+                // SendCommand throws on a rejected chunk, which ends the update before the
+                // program is restarted.
                 if (response.ResponseCode != EResponseCode.Ok)
                 {
                     Console.WriteLine("Flash write error!");
@@ -595,7 +595,7 @@ namespace JalviRel.DeviceInterface.ZenviraXCD
             string filePath = Path.ChangeExtension(path, ext);
             if (File.Exists(filePath))
             {
-                stream = new FileStream(filePath, FileMode.Open);
+                stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             }
             else
             {
@@ -616,8 +616,14 @@ namespace JalviRel.DeviceInterface.ZenviraXCD
             {
                 SRecord srecord = new SRecord();
                 srecord.BaseAddress = 0x3E8000;
-                macroData = srecord.Decode(stream);
-                stream.Close();
+                try
+                {
+                    macroData = srecord.Decode(stream);
+                }
+                finally
+                {
+                    stream.Close();
+                }
             }
             return macroData;
         }
@@ -847,7 +853,7 @@ namespace JalviRel.DeviceInterface.ZenviraXCD
                         // Check for position complete
                         if ( -1 == (int)xcdAxisStatus.Parameters[EParamID.UserVariable19] ) // End-Of-Macro normal condition
                         {
-                            ++m_aiSetPointReachedCount[(int)axis];
+                            Interlocked.Increment(ref m_aiSetPointReachedCount[(int)axis]);
                             // The end-of-routine value must be seen on five consecutive polls
                             // before the axis counts as stopped. Any poll without it restarts the
                             // count.

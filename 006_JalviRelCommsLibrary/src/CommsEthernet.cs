@@ -150,8 +150,9 @@ namespace JalviRel.CommsLibrary
         /// <summary>
         /// Waits up to timeout milliseconds for the reply and returns a reader of its data, or
         /// null when nothing came. A datagram that does not unpack, such as a late reply to an
-        /// earlier try with another sequence number, is skipped. A refused datagram throws
-        /// CommsResetException.
+        /// earlier try with another sequence number, is skipped; one that the packager rejects
+        /// with another exception, such as an error the instrument reports, throws it. A refused
+        /// datagram throws CommsResetException.
         /// </summary>
         public IResponseReader ReadResponse(int timeout)
         {

@@ -36,7 +36,7 @@ namespace JalviRel.DeviceInterface.Tests
         }
 
         [Fact]
-        public void ReplyToAnEarlierTryIsSkipped()
+        public void ReplyToAnEarlierTryIsSkippedAndAReportedErrorThrows()
         {
             using (UdpClient peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
@@ -59,6 +59,13 @@ namespace JalviRel.DeviceInterface.Tests
                 Assert.Equal(2, reader.Length);
                 Assert.Equal(8, ((ResponseReaderBin)reader).ReadByte());
                 Assert.Null(link.ReadResponse(100));
+
+                link.SendCommand(writer);
+                peer.Receive(ref remote);
+                byte[] failed = Frame(packager.SequenceNumber, 8, 9);
+                failed[6] = 1;
+                peer.Send(failed, failed.Length, remote);
+                Assert.Throws<InstrumentException>(() => link.ReadResponse(1000));
                 link.Close();
             }
         }
