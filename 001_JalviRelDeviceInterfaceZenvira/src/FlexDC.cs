@@ -555,23 +555,28 @@ namespace JalviRel.DeviceInterface.Zenvira
             var tempFilename = Path.GetTempFileName();
             File.WriteAllBytes(tempFilename, macro);
 
-            Console.WriteLine("UpdateMacro: Stop movement and macros");
-            // Both macros and motion on this controller are stopped before the download replaces
-            // the program.
-            m_SC.ProgramKill((short)controllerId, 66);  //ASCII code for B (Both axes)
+            try
+            {
+                Console.WriteLine("UpdateMacro: Stop movement and macros");
+                // Both macros and motion on this controller are stopped before the download replaces
+                // the program.
+                m_SC.ProgramKill((short)controllerId, 66);  //ASCII code for B (Both axes)
 
-            Console.WriteLine("UpdateMacro: Program Download");
-            m_SC.ProgramDownloadDat((short)controllerId, tempFilename);
+                Console.WriteLine("UpdateMacro: Program Download");
+                m_SC.ProgramDownloadDat((short)controllerId, tempFilename);
 
-            Console.WriteLine("UpdateMacro: Program Initialize");
-            // #AUTOEX is run before SaveFlashParameters, so the saved parameters include its
-            // effects.
-            m_SC.ProgramExecute((short)controllerId, 88, "#AUTOEX"); //Run the macro preamble
+                Console.WriteLine("UpdateMacro: Program Initialize");
+                // #AUTOEX is run before SaveFlashParameters, so the saved parameters include its
+                // effects.
+                m_SC.ProgramExecute((short)controllerId, 88, "#AUTOEX"); //Run the macro preamble
 
-            Console.WriteLine("UpdateMacro: Save to Flash");
-            m_SC.SaveFlashParameters((short)controllerId, 88); //Save current settings
-
-            File.Delete(tempFilename);
+                Console.WriteLine("UpdateMacro: Save to Flash");
+                m_SC.SaveFlashParameters((short)controllerId, 88); //Save current settings
+            }
+            finally
+            {
+                File.Delete(tempFilename);
+            }
 
             Console.WriteLine("UpdateMacro: Complete");
         }
